@@ -2,18 +2,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-public enum HeroStatKind
-{
-    Health,
-    Damage,
-    AimSpeed,
-    Precision,
-    CritSize,
-    BarLength,
-    DefenseSize,
-    HealSize
-}
-
 /// <summary>
 /// One line of the stat list. Initialize must run before Refresh, otherwise the enum default Health
 /// is shown.

@@ -39,7 +39,7 @@ public class RewardCardView : MonoBehaviour
         onClick = onClicked;
         label.text = card.GetDisplayText();
         // Any colorType other than Grey gets the blue background.
-        background.color = card.colorType == BuffCardColor.Grey ? greyColor : blueColor;
+        background.color = card.colorType == CardColorType.Grey ? greyColor : blueColor;
         // Иконка опциональна: ставим спрайт, только если он задан, иначе просто прячем Image (не ломаем вёрстку).
         bool hasIcon = card.icon != null;
         icon.enabled = hasIcon;

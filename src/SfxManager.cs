@@ -1,34 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>Тип разового звука по действиям боя.</summary>
-public enum SfxType
-{
-    /// <summary>Враг бьёт героя.</summary>
-    HitHero,
-
-    /// <summary>Герой бьёт врагу.</summary>
-    HitEnemy,
-
-    /// <summary>Промах игрока по мишени.</summary>
-    Miss,
-
-    /// <summary>Враг побеждён.</summary>
-    Victory,
-
-    /// <summary>Герой побеждён.</summary>
-    Defeat,
-
-    /// <summary>Бафф героя.</summary>
-    Buff,
-
-    /// <summary>Получена игроком мета-способность.</summary>
-    Meta,
-
-    /// <summary>Наложен дебафф на героя.</summary>
-    Debuff,
-}
-
 /// <summary>Запись одного разового звука: тип + клип + множитель громкости.</summary>
 [System.Serializable]
 public struct SfxEntry
