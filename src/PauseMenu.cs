@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Меню паузы: кнопка паузы останавливает игровое время и показывает меню (с настройками
@@ -10,6 +11,12 @@ public class PauseMenu : MonoBehaviour
 
     [Tooltip("Панель меню паузы — видна только на паузе")]
     [SerializeField] private GameObject menuPanel;
+
+    [Tooltip("Ползунок громкости музыки — при открытии меню встаёт на сохранённую громкость")]
+    [SerializeField] private Slider musicVolumeSlider;
+
+    [Tooltip("Ползунок громкости звуков — при открытии меню встаёт на сохранённую громкость")]
+    [SerializeField] private Slider sfxVolumeSlider;
 
     public bool IsPaused { get; private set; }
 
@@ -24,6 +31,8 @@ public class PauseMenu : MonoBehaviour
     {
         IsPaused = true;
         Time.timeScale = 0f;
+        musicVolumeSlider.SetValueWithoutNotify(MusicManager.Instance.Volume);
+        sfxVolumeSlider.SetValueWithoutNotify(SfxManager.Instance.Volume);
         menuPanel.SetActive(true);
     }
 
