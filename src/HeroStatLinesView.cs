@@ -28,7 +28,7 @@ public class HeroStatLinesView : MonoBehaviour
         }
     }
 
-    /// <summary>After Update, as HeroStatsDisplay, so changes made this frame show at once.</summary>
+    // Refreshed after Update, as HeroStatsDisplay, so changes made this frame show at once.
     private void LateUpdate()
     {
         foreach (HeroStatLineView line in lines)

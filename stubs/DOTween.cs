@@ -11,7 +11,7 @@ namespace DG.Tweening;
 
 public delegate void TweenCallback();
 
-public enum Ease { Linear, InQuad, OutQuad, InOutQuad, OutBack }
+public enum Ease { Linear, InQuad, OutQuad }
 
 public enum RotateMode { Fast, FastBeyond360 }
 
@@ -81,9 +81,6 @@ public sealed class Tweener : Tween
     {
         Ease.Linear => t,
         Ease.InQuad => t * t,
-        Ease.InOutQuad => t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t),
-        // Overshoots the end a little before settling.
-        Ease.OutBack => 1f + 2.70158f * MathF.Pow(t - 1f, 3f) + 1.70158f * (t - 1f) * (t - 1f),
         _ => t * (2f - t),
     };
 }

@@ -221,15 +221,6 @@ public class Transform : Component
         PlayerLoop.HierarchyChanged(go, was);
     }
 
-    public int GetSiblingIndex() => parentT is null ? PlayerLoop.roots.IndexOf(go) : parentT.children.IndexOf(this);
-
-    public void SetAsLastSibling()
-    {
-        Transform p = parentT;
-        Detach();
-        Attach(p);
-    }
-
     internal void Detach()
     {
         if (parentT is null)

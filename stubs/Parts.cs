@@ -123,7 +123,6 @@ public sealed class BoxCollider : Collider
 public sealed class Rigidbody : Component
 {
     public bool isKinematic { get; set; }
-    public bool useGravity { get; set; } = true;
     public Vector3 position { get => transform.position; set => transform.position = value; }
     public void MovePosition(Vector3 position) => transform.position = position;
 }

@@ -33,7 +33,6 @@ public static class PlayerLoop
     public static void Frame()
     {
         frameCount++;
-        Time.BeginFrame();
         InputAction.BeginFrame();
         RunStarts();
         fixedTime += FrameTime * Time.timeScale;

@@ -12,27 +12,16 @@ namespace UnityEngine;
 public static class Time
 {
     static float scale = 1f;
-    static double scaled, unscaled;
     internal static bool inFixedStep;
 
     public static float timeScale { get => scale; set => scale = Math.Max(0f, value); }
     // Inside FixedUpdate it is the fixed step, as in Unity.
     public static float deltaTime => inFixedStep ? fixedDeltaTime : PlayerLoop.FrameTime * scale;
-    public static float unscaledDeltaTime => PlayerLoop.FrameTime;
     public static float fixedDeltaTime => 0.02f;
-    public static float time => (float)scaled;
-    public static float unscaledTime => (float)unscaled;
-
-    internal static void BeginFrame()
-    {
-        scaled += PlayerLoop.FrameTime * scale;
-        unscaled += PlayerLoop.FrameTime;
-    }
 
     internal static void Reset()
     {
         scale = 1f;
-        scaled = unscaled = 0;
         inFixedStep = false;
     }
 }
@@ -82,7 +71,6 @@ public static class PlayerPrefs
     public static float GetFloat(string key, float defaultValue = 0f) => Data.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
     public static void SetInt(string key, int value) => Data[key] = value;
     public static void SetFloat(string key, float value) => Data[key] = value;
-    public static bool HasKey(string key) => Data.ContainsKey(key);
     public static void DeleteKey(string key) => Data.Remove(key);
 
     public static void Save()

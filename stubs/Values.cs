@@ -40,7 +40,6 @@ public struct Vector3
     public static Vector3 zero => new(0f, 0f, 0f);
     public static Vector3 one => new(1f, 1f, 1f);
     public static Vector3 up => new(0f, 1f, 0f);
-    public static Vector3 down => new(0f, -1f, 0f);
     public static Vector3 forward => new(0f, 0f, 1f);
     public static Vector3 right => new(1f, 0f, 0f);
 
@@ -147,8 +146,6 @@ public struct Color
     public static Color blue => new(0f, 0f, 1f);
     public static Color yellow => new(1f, 0.92f, 0.016f);
     public static Color cyan => new(0f, 1f, 1f);
-    public static Color magenta => new(1f, 0f, 1f);
-    public static Color clear => new(0f, 0f, 0f, 0f);
 
     public static Color Lerp(Color a, Color b, float t)
     {
@@ -165,12 +162,10 @@ public struct Rect
 
     public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 
-    public Vector2 center => new(x + width / 2f, y + height / 2f);
 }
 
 public static class Mathf
 {
-    public const float PI = MathF.PI;
 
     public static float Abs(float f) => MathF.Abs(f);
     public static float Min(float a, float b) => a < b ? a : b;
@@ -181,17 +176,8 @@ public static class Mathf
     public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
     public static float Clamp01(float value) => Clamp(value, 0f, 1f);
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-    public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
-    public static float MoveTowards(float current, float target, float maxDelta) =>
-        Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
     public static float Pow(float f, float p) => MathF.Pow(f, p);
-    public static float Sin(float f) => MathF.Sin(f);
-    public static float Cos(float f) => MathF.Cos(f);
-    public static float Sqrt(float f) => MathF.Sqrt(f);
     // 1 for zero and positive values.
-    public static float Sign(float f) => f >= 0f ? 1f : -1f;
-    public static bool Approximately(float a, float b) => Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), 1e-30f);
-    public static int FloorToInt(float f) => (int)MathF.Floor(f);
     public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
     // Halves go to the even number, e.g. 12.5 -> 12.
     public static int RoundToInt(float f) => (int)MathF.Round(f);
