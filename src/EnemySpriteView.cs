@@ -71,7 +71,8 @@ public class EnemySpriteView : MonoBehaviour
         t.localScale = baseScale;          // сбрасываем масштаб к исходному перед новой попыткой
         t.localRotation = baseRotation;    // и поворот тоже — иначе старый поворот будет сдвигать угол отсчёта
 
-        Sequence scaleSequence = DOTween.Sequence();
+        // The target lets the next hit's DOKill reach this sequence, not only the tweens inside it.
+        Sequence scaleSequence = DOTween.Sequence().SetTarget(t);
         // With the defaults the three scale phases take 3 × 0.08 = 0.24 s. The 0.2 s rotation
         // shake runs alongside them, not after them.
         scaleSequence.Append(t.DOScale(baseScale * hitInflateScale, scalePhaseDuration));

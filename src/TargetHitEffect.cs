@@ -29,24 +29,28 @@ public class TargetHitEffect : MonoBehaviour
     [SerializeField] private float colorFadeDuration = 0.25f;
 
     private Vector3 baseScale;
+    private Color baseColor;
     private AttackTargetView targetView;
 
     void Awake()
     {
-        // Scale is captured once, so every hit returns to the scale the object had on Awake.
+        // Scale and colour are captured once, so every hit returns to what the object had on Awake.
         baseScale = transform.localScale;
+        if (targetImage != null)
+            baseColor = targetImage.color;
         targetView = GetComponent<AttackTargetView>();
     }
 
     public void Play()
     {
-        // Stops tweens still scaling this transform from an earlier hit and snaps back to
+        // Stops the sequence still scaling this transform from an earlier hit and snaps back to
         // baseScale, so fast repeated hits don't compound the squash.
         DOTween.Kill(transform);
         transform.localScale = baseScale;
 
         // Append добавляет в конец очереди, поэтому фазы проигрываются строго последовательно.
-        Sequence seq = DOTween.Sequence();
+        // The target lets the next hit's Kill(transform) reach the sequence itself.
+        Sequence seq = DOTween.Sequence().SetTarget(transform);
         seq.Append(transform.DOScale(baseScale * squashScale, phaseDuration));
         seq.Append(transform.DOScale(baseScale * stretchScale, phaseDuration));
         // With the default 0.08 s per phase the scale runs 0.24 s, just under the 0.25 s colour
@@ -55,9 +59,9 @@ public class TargetHitEffect : MonoBehaviour
 
         if (targetImage != null)
         {
-            // Read before the flash colour is set, so without an AttackTargetView the image fades
-            // back to the colour it had at the moment of the hit.
-            Color returnColor = targetView != null ? targetView.CurrentColor : targetImage.color;
+            // Without an AttackTargetView the image fades back to its colour from Awake, not to
+            // a colour read mid-fade of an earlier hit.
+            Color returnColor = targetView != null ? targetView.CurrentColor : baseColor;
 
             DOTween.Kill(targetImage);
             targetImage.color = hitColor;

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -75,6 +76,20 @@ public class JobTests : Play
         Assert.Contains($": {hp - 10}/", Text("EnemyName"));
         Assert.Contains("♪ sfx_HitEnemy", Sounds());
         Assert.True(Enemy.transform.GetChild(0).localScale.x > 1f); // shake
+
+        // Without an AttackTargetView a second hit mid-fade still fades back to the image's own colour.
+        GameObject flash = new GameObject("Flash", typeof(RectTransform));
+        flash.SetActive(false);
+        Image image = flash.AddComponent<Image>();
+        image.color = Color.green;
+        TargetHitEffect effect = flash.AddComponent<TargetHitEffect>();
+        typeof(TargetHitEffect).GetField("targetImage", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(effect, image);
+        flash.SetActive(true);
+        effect.Play();
+        S.Wait(0.1f);
+        effect.Play();
+        S.Wait(1f);
+        Assert.Equal(Color.green, image.color);
     }
 
     [Fact]
