@@ -1,9 +1,8 @@
-// 영웅 스탯 종류
+/// <summary>
+/// Keep this order, because inspector-assigned values are saved by position.
+/// </summary>
 public enum HeroStatKind
 {
-    /// <summary>
-    /// Keep this order, because inspector-assigned values are saved by position.
-    /// </summary>
     Health,
     Damage,
     AimSpeed,

@@ -1,10 +1,8 @@
-// 선택 가능한 타깃 분류
-
+/// <summary>
+/// Reordering kinds changes what saved target selections point to.
+/// </summary>
 public enum TargetKind 
 { 
-    /// <summary>
-    /// Reordering kinds changes what saved target selections point to.
-    /// </summary>
     Base,
     Crit,
     Defense,
