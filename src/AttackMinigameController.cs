@@ -85,7 +85,7 @@ public class AttackMinigameController : MonoBehaviour
         IReadOnlyList<AttackTargetView> targets = AttackTargetSpawner.Instance.ActiveTargets;
         // The ?? order sets the priority. A crit sits at its base's centre, so both overlap, and
         // the crit wins.
-        AttackTargetView? hit =
+        AttackTargetView hit =
             FindOverlap(targets, TargetKind.Crit, reticle) ??
             FindOverlap(targets, TargetKind.Base, reticle) ??
             FindOverlap(targets, TargetKind.Defense, reticle) ??
@@ -144,7 +144,7 @@ public class AttackMinigameController : MonoBehaviour
             feedback.Play();
     }
 
-    private static AttackTargetView? FindOverlap(IReadOnlyList<AttackTargetView> targets, TargetKind kind, AttackReticle reticle)
+    private static AttackTargetView FindOverlap(IReadOnlyList<AttackTargetView> targets, TargetKind kind, AttackReticle reticle)
     {
         foreach (AttackTargetView target in targets)
         {

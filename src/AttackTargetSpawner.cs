@@ -142,7 +142,7 @@ public class AttackTargetSpawner : MonoBehaviour
         }
         else if (target.Kind == TargetKind.Crit)
         {
-            AttackTargetView? ownerBase = FindBaseForCrit(target);
+            AttackTargetView ownerBase = FindBaseForCrit(target);
             if (ownerBase != null)
             {
                 SpawnDestroyEffect(ownerBase);
@@ -165,7 +165,7 @@ public class AttackTargetSpawner : MonoBehaviour
         AttackTargetBurstSpawner.Instance?.Spawn(target.RectTransform, target.CurrentColor);
     }
 
-    private AttackTargetView? FindBaseForCrit(AttackTargetView crit)
+    private AttackTargetView FindBaseForCrit(AttackTargetView crit)
     {
         foreach (KeyValuePair<AttackTargetView, AttackTargetView> pair in critByBase)
         {
@@ -360,7 +360,7 @@ public class AttackTargetSpawner : MonoBehaviour
         return count;
     }
 
-    private AttackTargetView? GetFreeInstance()
+    private AttackTargetView GetFreeInstance()
     {
         foreach (AttackTargetView target in pool)
         {
