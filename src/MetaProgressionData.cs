@@ -151,15 +151,15 @@ public class MetaProgressionData : MonoBehaviour
         currency = 0;
 
         // These keys must match Load and Save exactly, or the reset leaves stale data behind.
-        UnityEngine.PlayerPrefs.DeleteKey("meta_basicLevel");
-        UnityEngine.PlayerPrefs.DeleteKey("meta_defenseLevel");
-        UnityEngine.PlayerPrefs.DeleteKey("meta_healLevel");
-        UnityEngine.PlayerPrefs.DeleteKey("meta_critLevel");
-        UnityEngine.PlayerPrefs.DeleteKey("meta_startFloorLevel");
-        UnityEngine.PlayerPrefs.DeleteKey("meta_currency");
-        UnityEngine.PlayerPrefs.Save();
+        PlayerPrefs.DeleteKey("meta_basicLevel");
+        PlayerPrefs.DeleteKey("meta_defenseLevel");
+        PlayerPrefs.DeleteKey("meta_healLevel");
+        PlayerPrefs.DeleteKey("meta_critLevel");
+        PlayerPrefs.DeleteKey("meta_startFloorLevel");
+        PlayerPrefs.DeleteKey("meta_currency");
+        PlayerPrefs.Save();
 
-        UnityEngine.Debug.Log("MetaProgressionData: прогресс сброшен.");
+        Debug.Log("MetaProgressionData: прогресс сброшен.");
     }
 
     /// <summary>
@@ -275,23 +275,23 @@ public class MetaProgressionData : MonoBehaviour
     private void Load()
     {
         // A missing key reads as 0, so a fresh install starts with no upgrades and no currency.
-        basicLevel = UnityEngine.PlayerPrefs.GetInt("meta_basicLevel", 0);
-        defenseLevel = UnityEngine.PlayerPrefs.GetInt("meta_defenseLevel", 0);
-        healLevel = UnityEngine.PlayerPrefs.GetInt("meta_healLevel", 0);
-        critLevel = UnityEngine.PlayerPrefs.GetInt("meta_critLevel", 0);
-        startFloorLevel = UnityEngine.PlayerPrefs.GetInt("meta_startFloorLevel", 0);
-        currency = UnityEngine.PlayerPrefs.GetInt("meta_currency", 0);
+        basicLevel = PlayerPrefs.GetInt("meta_basicLevel", 0);
+        defenseLevel = PlayerPrefs.GetInt("meta_defenseLevel", 0);
+        healLevel = PlayerPrefs.GetInt("meta_healLevel", 0);
+        critLevel = PlayerPrefs.GetInt("meta_critLevel", 0);
+        startFloorLevel = PlayerPrefs.GetInt("meta_startFloorLevel", 0);
+        currency = PlayerPrefs.GetInt("meta_currency", 0);
     }
 
     private void Save()
     {
         // These keys are shared with Load and ResetProgress. Renaming one orphans existing saves.
-        UnityEngine.PlayerPrefs.SetInt("meta_basicLevel", basicLevel);
-        UnityEngine.PlayerPrefs.SetInt("meta_defenseLevel", defenseLevel);
-        UnityEngine.PlayerPrefs.SetInt("meta_healLevel", healLevel);
-        UnityEngine.PlayerPrefs.SetInt("meta_critLevel", critLevel);
-        UnityEngine.PlayerPrefs.SetInt("meta_startFloorLevel", startFloorLevel);
-        UnityEngine.PlayerPrefs.SetInt("meta_currency", currency);
-        UnityEngine.PlayerPrefs.Save();
+        PlayerPrefs.SetInt("meta_basicLevel", basicLevel);
+        PlayerPrefs.SetInt("meta_defenseLevel", defenseLevel);
+        PlayerPrefs.SetInt("meta_healLevel", healLevel);
+        PlayerPrefs.SetInt("meta_critLevel", critLevel);
+        PlayerPrefs.SetInt("meta_startFloorLevel", startFloorLevel);
+        PlayerPrefs.SetInt("meta_currency", currency);
+        PlayerPrefs.Save();
     }
 }

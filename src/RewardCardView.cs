@@ -33,7 +33,7 @@ public class RewardCardView : MonoBehaviour
     }
 
     /// <summary>Вывести карточку с заданным описанием и обработчиком выбора.</summary>
-    public void Show(BuffCardData card, System.Action onClicked)
+    public void Show(BuffCardData card, Action onClicked)
     {
         // This replaces the previous handler, so only the latest Show's callback fires.
         onClick = onClicked;
