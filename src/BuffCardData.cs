@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Данные одной карточки бафа — пулы серых/синих карточек собираются из ассетов этого типа
 /// (список BuffManager.allCards).
-/// Новая карточка = новый ассет BuffCardData + назначение в allCards — коды трогать не нужно.
+/// Новая карточка = новый ассет BuffCardData + назначение в allCards — код трогать не нужно.
 /// </summary>
 [CreateAssetMenu(fileName = "BuffCard", menuName = "Combat/Buff Card")]
 public class BuffCardData : ScriptableObject
